@@ -282,7 +282,6 @@ namespace CreaturesThatLiveInTheSun
             szRoomDescription = p[cp].name + ".";
             {  // Write what objects are visible
                 bool bListed = false;
-                bool bNewLine = false;
                 int nCurrentNameSum = 0;
                 for (int i = 1; i < ob.Length; i++)
                 {
